@@ -1,0 +1,12 @@
+namespace BPA
+{
+    /// <summary>
+    /// Has only a parameterless constructor and holds no state.
+    /// </summary>
+    class BpaOldDB
+    {
+        public BpaOldDB()
+        {
+        }
+    }
+}
