@@ -1,4 +1,3 @@
-using nIni;
 using System;
 using System.Configuration;
 using System.Windows;
@@ -10,7 +9,7 @@ namespace BPA
     /// </summary>
     public partial class AppType : Window
     {
-        public string SettingFilename = "C:\\Vallerix\\BPA+\\Setting.ini";
+        public string SettingFilename = "C:\\VendorApps\\BPA+\\Setting.ini";
         private SetupIniIP ini = new SetupIniIP();
         ViewModelString viewModelString = new ViewModelString();
 

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Telerik.Windows.Controls.ChartView;
 using static BPA.Mode_Features;
 
 namespace BPA
@@ -74,6 +73,7 @@ namespace BPA
                 // region.
                 mode = _mode;
                 OnPropertyChanged("Region_USA");
+                OnPropertyChanged("irregularString");
             }
         }
         public int accountID_cloud
@@ -155,6 +155,7 @@ namespace BPA
                     this.Bool_pad = true;
                 }
                 OnPropertyChanged("pad");
+                OnPropertyChanged("irregularString");
             }
         }
         public int afib
@@ -169,6 +170,7 @@ namespace BPA
                     this.Bool_afib = true;
                 }
                 OnPropertyChanged("afib");
+                OnPropertyChanged("irregularString");
             }
         }
         public int mode
@@ -220,6 +222,7 @@ namespace BPA
                 }
 
                 OnPropertyChanged("cuff_ok");
+                OnPropertyChanged("cuff_okString");
             }
         }
         public string device_model
@@ -229,6 +232,7 @@ namespace BPA
             {
                 _device_model = value;
                 OnPropertyChanged("device_model");
+                OnPropertyChanged("irregularString");
             }
         }
         public string note
@@ -405,6 +409,7 @@ namespace BPA
             {
                 bool_afib = value;
                 OnPropertyChanged("Bool_afib");
+                OnPropertyChanged("irregularString");
             }
         }
         private bool bool_pad = false;
@@ -426,6 +431,7 @@ namespace BPA
             {
                 bool_pad = value;
                 OnPropertyChanged("Bool_pad");
+                OnPropertyChanged("irregularString");
             }
         }
         private bool bool_ihb = false;
@@ -446,8 +452,44 @@ namespace BPA
             {
                 bool_pad = value;
                 OnPropertyChanged("Bool_ihb");
+                OnPropertyChanged("irregularString");
             }
         }
+        /// <summary>
+        /// The irregular-pulse text of the list and the PDF, worded as btnCSV_Click words that
+        /// column: IHB in the USA; AFIB, PAD or AFIB/PAD elsewhere; empty otherwise.
+        /// </summary>
+        public string irregularString
+        {
+            get
+            {
+                if (Region_USA)
+                {
+                    return Bool_ihb ? LocalizeHelper.GetLocalizedString("IHB", "Strings") : "";
+                }
+                if (Bool_afib && Bool_pad)
+                {
+                    return LocalizeHelper.GetLocalizedString("AFIB", "Strings") + "/" + LocalizeHelper.GetLocalizedString("PAD", "Strings");
+                }
+                if (Bool_afib) return LocalizeHelper.GetLocalizedString("AFIB", "Strings");
+                if (Bool_pad) return LocalizeHelper.GetLocalizedString("PAD", "Strings");
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// The cuff-fit text, worded as btnCSV_Click words that column; empty for None_Show.
+        /// </summary>
+        public string cuff_okString
+        {
+            get
+            {
+                if (cuff_ok == (int)Modelcuff.Optimal_cuff_fit) return LocalizeHelper.GetLocalizedString("Optimal_cuff_fit", "Strings");
+                if (cuff_ok == (int)Modelcuff.Sub_optimal_cuff_fit) return LocalizeHelper.GetLocalizedString("Sub_optimal_cuff_fit", "Strings");
+                return "";
+            }
+        }
+
         public Mode_CuffOK Mode_CuffOK
         {
             get { return mode_CuffOK; }

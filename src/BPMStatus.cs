@@ -1,7 +1,6 @@
 using BPAComm;
 using MicrolifeHid.Decode;
 using System.ComponentModel;
-using Telerik.Windows.Controls.ChartView;
 
 namespace BPA
 {

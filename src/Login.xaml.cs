@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Vallerix.BPA.Remote;
-using Telerik.Windows.Controls;
 namespace BPA
 {
 	/// <summary>

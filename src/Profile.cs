@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
-using Vallerix.BPA.Remote;
 namespace BPA
 {
     /// <summary>
@@ -146,7 +145,7 @@ namespace BPA
         }
 
         SetupIniIP ini = new SetupIniIP();
-        public string StettingFilename = @"C:\Vallerix\BPA+\Setting.ini";
+        public string StettingFilename = @"C:\VendorApps\BPA+\Setting.ini";
 
         private double _height;
         public double height

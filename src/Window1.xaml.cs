@@ -39,6 +39,8 @@ using System.Data.Common;
 using System.Globalization;
 using WPFLocalizeExtension.Engine;
 using MessageBox = System.Windows.MessageBox;
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx;
+using SqlCipherCompat;
 
 namespace BPA
 {
@@ -409,6 +411,7 @@ namespace BPA
 
             SqliteConnection cnn = new SqliteConnection(builder.ToString());
             cnn.Open();
+            SqlCipherExport.Register(cnn);
 
             SqliteCommand command = cnn.CreateCommand();
             command.CommandText = "ATTACH DATABASE @destination AS plaintext KEY '';";
@@ -446,6 +449,7 @@ namespace BPA
             using (SqliteConnection cnn = new SqliteConnection(builder.ToString()))
             {
                 cnn.Open();
+                SqlCipherExport.Register(cnn);
                 SqliteCommand command = cnn.CreateCommand();
                 // The destination is attached with the password as its key, and sqlcipher_export
                 // copies schema and rows from the main database into it.
@@ -2921,7 +2925,7 @@ namespace BPA
                 my1.Add(userprofile);
             }
 
-            SelectProfileWindow createProflie = new SelectProfileWindow(my1);
+            SelectProfileToDownload createProflie = new SelectProfileToDownload(my1);
             createProflie.Owner = this;
 
             createProflie.DataListView.SelectedItem = SelectProfile;
