@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using BPA;
 using Xunit;
 
@@ -103,6 +104,37 @@ namespace BPA.Tests
             Assert.Equal(154.32.ToString("f2"), p.weightString);
             p.height = 152.4;
             Assert.Equal("5/0", p.heightString);
+        }
+
+        [Fact]
+        public void RegionInTheSettingsFileChoosesUnitsAndFormats()
+        {
+            // On Linux the Windows path is a plain file name in the working directory; on
+            // Windows it is the user's real settings file, which a test must not touch.
+            string settings = new Profile().StettingFilename;
+            if (Path.IsPathRooted(settings))
+            {
+                return;
+            }
+            Assert.Equal(1, new Profile().unit_type);
+            try
+            {
+                new SetupIniIP().IniWriteValue("Setting", "Region", "USA", settings);
+                Profile usa = new Profile();
+                Assert.Equal(0, usa.unit_type);
+                Assert.Equal(0, usa.date_format);
+                Assert.Equal(0, usa.time_format);
+
+                new SetupIniIP().IniWriteValue("Setting", "Region", "Others", settings);
+                Profile others = new Profile();
+                Assert.Equal(1, others.unit_type);
+                Assert.Equal(1, others.date_format);
+                Assert.Equal(1, others.time_format);
+            }
+            finally
+            {
+                File.Delete(settings);
+            }
         }
 
         [Fact]
