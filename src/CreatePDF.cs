@@ -177,44 +177,12 @@ namespace BPA
         }
 
         /// <summary>
-        /// The same families and sizes as Window1.PDFGetFont, with IsUnicode in place of its ko-KR
-        /// test: Arial Unicode MS for every font when IsUnicode is set, and always for infoFont,
-        /// which also measures the notes.
+        /// Window1.PDFGetFont's font of that name: Arial Unicode MS for every font when IsUnicode
+        /// is set, and always for infoFont, which also measures the notes.
         /// </summary>
         private XFont GetFont(CustomFontPDF useFont)
         {
-            string textFamily = IsUnicode ? "Arial Unicode MS" : "Arial ";
-            string numberFamily = IsUnicode ? "Arial Unicode MS" : "Arial MT ";
-
-            switch (useFont)
-            {
-                case CustomFontPDF.pageEndFont:
-                    return new XFont(textFamily, 7, XFontStyleEx.Regular);
-                case CustomFontPDF.titleFont:
-                    return new XFont(textFamily, 9, XFontStyleEx.Bold);
-                case CustomFontPDF.infoFont:
-                    return new XFont("Arial Unicode MS", 9, XFontStyleEx.Regular);
-                case CustomFontPDF.unitFont:
-                    return new XFont(textFamily, 10, XFontStyleEx.Bold);
-                case CustomFontPDF.blockTitleFont:
-                    return new XFont(textFamily, 14, XFontStyleEx.Bold);
-                case CustomFontPDF.afibPadFont:
-                    return new XFont(textFamily, 14, XFontStyleEx.Regular);
-                case CustomFontPDF.dateInfoFont:
-                    return new XFont(numberFamily, 21, XFontStyleEx.Regular);
-                case CustomFontPDF.measurementLastInfoFont:
-                    return new XFont(numberFamily, 24, XFontStyleEx.Regular);
-                case CustomFontPDF.valueOfAfibPadFont:
-                    return new XFont(textFamily, 50, XFontStyleEx.Regular);
-                case CustomFontPDF.measurementTotalInfoFont:
-                    return new XFont(numberFamily, 60, XFontStyleEx.Regular);
-                case CustomFontPDF.valueOfSysDiaFont:
-                    return new XFont(textFamily, 60, XFontStyleEx.Regular);
-                case CustomFontPDF.valueOfPulseFont:
-                    return new XFont(textFamily, 75, XFontStyleEx.Regular);
-                default:
-                    return new XFont(textFamily, 12, XFontStyleEx.Regular);
-            }
+            return Window1.PDFGetFont(useFont.ToString(), IsUnicode);
         }
 
         #endregion

@@ -758,8 +758,14 @@ namespace BPA
         /// </summary>
         public XFont PDFGetFont(string useFont)
         {
-            bool isUnicode = LocalizeDictionary.Instance.Culture.Name == "ko-KR";
+            return PDFGetFont(useFont, LocalizeDictionary.Instance.Culture.Name == "ko-KR");
+        }
 
+        /// <summary>
+        /// The fonts of one name for both Window1 and CreatePDF, which passes its IsUnicode.
+        /// </summary>
+        public static XFont PDFGetFont(string useFont, bool isUnicode)
+        {
             string textFamily = isUnicode ? "Arial Unicode MS" : "Arial ";
             string numberFamily = isUnicode ? "Arial Unicode MS" : "Arial MT ";
 
