@@ -50,16 +50,8 @@ namespace MicrolifeHid.Decode
     /// <summary>A reading of a 4G monitor.</summary>
     public class BPData4g : BPData
     {
-        /// <summary>Same names and values as BPData3g.MeasurementModeEnum.</summary>
-        public enum MeasurementModeEnum
-        {
-            single = 0,
-            afib = 1,
-            mam = 2,
-            mamAfib = 3,
-        }
-
-        public MeasurementModeEnum MeasurementMode { get; set; }
+        /// <summary>The 4G modes have the names and values of the 3G ones.</summary>
+        public BPData3g.MeasurementModeEnum MeasurementMode { get; set; }
 
         public bool Cuffok { get; set; }
 

@@ -71,7 +71,7 @@ namespace BPAComm.Decode
         {
             return new BPData4g
             {
-                MeasurementMode = (BPData4g.MeasurementModeEnum)mode,
+                MeasurementMode = (BPData3g.MeasurementModeEnum)mode,
                 Cuffok = (flags & 1) != 0,
                 IHB = (flags & 2) != 0,
                 Afib = (flags & 4) != 0,

@@ -276,7 +276,7 @@ namespace BPAComm
             }
             else
             {
-                BPData4g.MeasurementModeEnum m;
+                BPData3g.MeasurementModeEnum m;
                 int cuffOk, ihb, afib;
                 if (!Enum.TryParse(f[5], true, out m) || !Enum.IsDefined(m) ||
                     !TryFlag(f[6], out cuffOk) || !TryFlag(f[7], out ihb) || !TryFlag(f[8], out afib))
