@@ -848,7 +848,7 @@ namespace BPA
                     {
                         try
                         {
-                            Process.Start(new ProcessStartInfo(args.DownloadURL));
+                            Process.Start(new ProcessStartInfo(args.DownloadURL) { UseShellExecute = true });
                         }
                         catch (Exception exception)
                         {
@@ -880,7 +880,7 @@ namespace BPA
                     {
                         try
                         {
-                            Process.Start(new ProcessStartInfo(args.DownloadURL));
+                            Process.Start(new ProcessStartInfo(args.DownloadURL) { UseShellExecute = true });
                         }
                         catch (Exception exception)
                         {
@@ -901,7 +901,7 @@ namespace BPA
                 {
                     return;
                 }
-                Process.Start(new ProcessStartInfo(_URL));
+                Process.Start(new ProcessStartInfo(_URL) { UseShellExecute = true });
             }
         }
 
@@ -3643,6 +3643,23 @@ namespace BPA
 
                         sdc.Add(new SortDescription("dia", sd));
                     }
+
+                    // Date and Time show their text through a CellTemplate, so they are recognised
+                    // by their header as SYS and DIA are.
+                    if (column.Header.Equals(LocalizeHelper.GetLocalizedString("Date", "Strings")) || column.Header.Equals(LocalizeHelper.GetLocalizedString("Time", "Strings")))
+                    {
+                        SortDescriptionCollection sdc = DataListView.Items.SortDescriptions;
+                        ListSortDirection sd = ListSortDirection.Ascending;
+
+                        if (sdc.Count > 0)
+                        {
+                            SortDescription sd1 = sdc[0];
+                            sd = (ListSortDirection)(((int)sd1.Direction + 1) % 2);
+                            sdc.Clear();
+                        }
+
+                        sdc.Add(new SortDescription("dateTime", sd));
+                    }
                 }
             }
         }
@@ -3777,7 +3794,7 @@ namespace BPA
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 
@@ -3864,6 +3881,8 @@ namespace BPA
                             {
                                 temp_BPMlist.Add(tmp);
                             }
+                            // Each backup profile's readings, taken by its backup accountID before any id changes.
+                            ILookup<int, BPM> backupBpms = temp_BPMlist.ToLookup(x => x.accountID);
 
                             var ProfileList_Temp = cnn.Query<Profile>("SELECT * FROM ProfileList");
                             List<Profile> temp_ProfileList = new List<Profile>();
@@ -3878,7 +3897,7 @@ namespace BPA
 
                                     Profile tmppp = allProfile.Find(x => x.email.Equals(tmp.email));
 
-                                    List<BPM> tmpBpms = temp_BPMlist.FindAll(x => x.accountID.Equals(tmp.accountID));
+                                    List<BPM> tmpBpms = backupBpms[tmp.accountID].ToList();
 
                                     foreach (BPM tmpBpm in tmpBpms)
                                     { 
@@ -3903,7 +3922,7 @@ namespace BPA
                             //修正user編號
                             foreach (Profile tmp in temp_ProfileList)
                             {
-                                List<BPM> tmpBpms = temp_BPMlist.FindAll(x => x.accountID.Equals(tmp.accountID));
+                                List<BPM> tmpBpms = backupBpms[tmp.accountID].ToList();
 
                                 // A new profile's accountID is raised until it is unused: a backup
                                 // id 2 with local ids 1, 2 and 3 becomes 4. Its readings follow
