@@ -305,9 +305,10 @@ namespace BPA
             set
             {
                 _dateTime = value;
-                // dateString is computed from _dateTime for formats 0 and 1, so bindings to it
-                // must refresh too.
+                // dateString and timeString are computed from _dateTime for formats 0 and 1, so
+                // bindings to them must refresh too.
                 OnPropertyChanged("dateString");
+                OnPropertyChanged("timeString");
                 OnPropertyChanged("dateTime");
             }
         }

@@ -424,6 +424,7 @@ namespace BPA
                     double height_inch = height / 2.54/12.0;
                     int ft = (int)height_inch;
                     double inch = (height_inch - ft) * 12;
+                    if (Math.Round(inch, 1) >= 12) { ft++; inch = 0; }
                     if ((inch * 100) % 100 >= 5) return ft.ToString() + "/" + inch.ToString("f1");
                     else
                     return ft.ToString() + "/" + inch.ToString("f0");

@@ -635,6 +635,7 @@ namespace BPA
             collectionViewSource.Source = BPMlist;
             // The filter reads the current date range, time range and SelectProfile every time the
             // view refreshes.
+            collectionViewSource.Filter -= ShowOnlyTimeRange;
             collectionViewSource.Filter += ShowOnlyTimeRange;
 
             if (collectionViewSource != null)
@@ -895,7 +896,7 @@ namespace BPA
 
                 try
                 {
-                    System.Net.WebRequest.Create(_URL).GetResponse();
+                    System.Net.WebRequest.Create(_URL).GetResponse().Dispose();
                 }
                 catch (Exception)
                 {

@@ -122,6 +122,7 @@ namespace BPA
 
             SetImageOfMessageBox(image);
 
+            _result = MessageBoxResult.No;
             _messageBox.ShowDialog();
 
             return _result;
