@@ -4,8 +4,7 @@ using System.Windows.Controls;
 namespace BPA
 {
     /// <summary>
-    /// The note cell of the readings list: a TextBox that also carries the bpm_id of its reading,
-    /// so Window1.OnTargetUpdated can find the reading whose note was edited.
+    /// The note cell of the readings list: a TextBox that also carries the bpm_id of its reading.
     /// </summary>
     public class CustomTextBox : TextBox
     {

@@ -340,7 +340,7 @@ namespace BPA
                 _birthdayDateTime = value;
                 // Writes the field, not the birthday property, because that setter would parse the
                 // text and set birthdayDateTime again.
-                _birthday = value.ToString("yyyy.MM.dd");
+                _birthday = value.ToString("yyyy.MM.dd", CultureInfo.InvariantCulture);
 
                 DateTime today = DateTime.Today;
 
@@ -420,7 +420,8 @@ namespace BPA
                 {
                     // unit_type 0 converts centimetres to feet and inches, written as "ft/in". For
                     // example, 170 cm becomes 5.577 ft, shown as "5/6.9". A fraction of an inch
-                    // under 0.05 is shown with no decimal, so 152.4 cm gives "5/0".
+                    // under 0.05 is shown with no decimal, so 152.4 cm gives "5/0". Inches that round to
+                    // 12 carry into the feet, so 182.8 cm gives "6/0".
                     double height_inch = height / 2.54/12.0;
                     int ft = (int)height_inch;
                     double inch = (height_inch - ft) * 12;

@@ -951,7 +951,8 @@ namespace BPA
         /// <summary>
         /// dayRangeIndex: 0 is last week, 1 is last 30 days, 2 is all data, -1 is a custom range. A
         /// "from" date that no longer fits the current preset turns it into custom. A custom range
-        /// that fits a preset switches back; if several fit, the later check wins.
+        /// that fits a preset, its "to" date included, switches back; if several fit, the later
+        /// check wins.
         /// </summary>
         private void DatePicker_SelectedDateChanged_From(object sender, SelectionChangedEventArgs e)
         {
@@ -983,15 +984,15 @@ namespace BPA
                 }
                 else if (viewModelString.dayRangeIndex == -1)
                 {
-                    if (viewModelString.dayRangeFrom == viewModelString.dayRangeto.AddDays(-6.0))
+                    if (viewModelString.dayRangeFrom == viewModelString.dayRangeto.AddDays(-6.0) && viewModelString.dayRangeto == DateTime.Today)
                     {
                         viewModelString.dayRangeIndex = 0;
                     }
-                    if (viewModelString.dayRangeFrom == viewModelString.dayRangeto.AddDays(-29.0))
+                    if (viewModelString.dayRangeFrom == viewModelString.dayRangeto.AddDays(-29.0) && viewModelString.dayRangeto == DateTime.Today)
                     {
                         viewModelString.dayRangeIndex = 1;
                     }
-                    if (viewModelString.dayRangeFrom == allDataFrom)
+                    if (viewModelString.dayRangeFrom == allDataFrom && viewModelString.dayRangeto == allDataTo)
                     {
                         viewModelString.dayRangeIndex = 2;
                     }
@@ -1516,7 +1517,7 @@ namespace BPA
                                     // bpm_id is the reading time in yyMMddHHmm form, ten digits.
                                     // Note edits and deletes match on bpm_id plus accountID, so
                                     // readings of one profile in the same minute share an id.
-                                    var data = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm"), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm"), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, b_IHB, b_Afib, i_measurementMode, b_cuff_ok, b_device_model, "", "", "", "", "", "", "");
+                                    var data = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm", CultureInfo.InvariantCulture), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, b_IHB, b_Afib, i_measurementMode, b_cuff_ok, b_device_model, "", "", "", "", "", "", "");
 
                                     // A reading that BPMlist already contains, by BPM's own
                                     // equality, is skipped. A repeated download therefore inserts
@@ -1548,7 +1549,7 @@ namespace BPA
                                     {
                                         DateTime _dateTimevalue = DateTime.ParseExact("1970/01/01 00:00", "yyyy/MM/dd HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
-                                        var data = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, _dateTimevalue.ToString("yyMMddHHmm"), "123456789ab", _dateTimevalue.ToString("yyyy.MM.dd HH:mm"), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, b_IHB, b_Afib, i_measurementMode, b_cuff_ok, b_device_model, "", "", "", "", "", "", "");
+                                        var data = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, _dateTimevalue.ToString("yyMMddHHmm", CultureInfo.InvariantCulture), "123456789ab", _dateTimevalue.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, b_IHB, b_Afib, i_measurementMode, b_cuff_ok, b_device_model, "", "", "", "", "", "", "");
 
                                         if (BPMlist.Contains(data))
                                         {
@@ -1612,7 +1613,7 @@ namespace BPA
                                     {
                                         DateTime combineDate = DateTime.ParseExact(this.allData[i].MeasureDateTime, "yyyy/MM/dd HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
-                                        BPM bPMax = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm"), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm"), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, i_IHB, i_Afib, i_measurementMode, i_cuff_ok, b_device_model, "", "", "", "", "", "", "");
+                                        BPM bPMax = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm", CultureInfo.InvariantCulture), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, i_IHB, i_Afib, i_measurementMode, i_cuff_ok, b_device_model, "", "", "", "", "", "", "");
 
                                         if (BPMlist.Contains(bPMax))
                                         {
@@ -1646,7 +1647,7 @@ namespace BPA
                                     {
                                         DateTime combineDate = DateTime.ParseExact("1970/01/01 00:00", "yyyy/MM/dd HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
-                                        BPM bPMax = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm"), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm"), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, i_IHB, i_Afib, i_measurementMode, i_cuff_ok, b_device_model, "", "", "", "", "", "", "");
+                                        BPM bPMax = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm", CultureInfo.InvariantCulture), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, i_IHB, i_Afib, i_measurementMode, i_cuff_ok, b_device_model, "", "", "", "", "", "", "");
 
                                         if (BPMlist.Contains(bPMax))
                                         {
@@ -2852,7 +2853,7 @@ namespace BPA
 
             foreach (BPM targetTmp in BPMlist)
             {
-                if (targetTmp.bpm_id == tb.Bpm_id)
+                if (ReferenceEquals(targetTmp, tb.DataContext))
                 {
                     new Thread(EditDBNote).Start(targetTmp);
                     return;
@@ -4123,7 +4124,7 @@ namespace BPA
                                 // the time is then rewritten in the fixed yyyy/MM/dd HH:mm form
                                 // that ParseExact expects below.
                                 DateTime _dateTime = Convert.ToDateTime(MeasureNode_child.InnerText);
-                                bPMInfo_3g.MeasureDateTime = _dateTime.ToString(@"yyyy\/MM\/dd HH:mm");
+                                bPMInfo_3g.MeasureDateTime = _dateTime.ToString(@"yyyy\/MM\/dd HH:mm", CultureInfo.InvariantCulture);
                             }
                             if (MeasureNode_child.Name.ToString() == ("Pulse"))
                             {
@@ -4157,8 +4158,8 @@ namespace BPA
 
                             DateTime combineDate = DateTime.ParseExact(bPMInfo_3g.MeasureDateTime, "yyyy/MM/dd HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
-                            var data = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm"),
-                                "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm"), bPMInfo_3g.Systole, bPMInfo_3g.Diastole,
+                            var data = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm", CultureInfo.InvariantCulture),
+                                "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), bPMInfo_3g.Systole, bPMInfo_3g.Diastole,
                                 bPMInfo_3g.Pulse, b_cuff_ok, b_measurementMode, i_measurementMode, b_cuff_ok_2, b_device_model, "", "", "", "", "", "", "");
 
                             // Readings already in BPMlist, by BPM equality, are skipped; only new

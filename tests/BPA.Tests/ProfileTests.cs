@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using BPA;
 using Xunit;
@@ -28,6 +29,19 @@ namespace BPA.Tests
             Assert.Equal("1970.06.01", p.birthday);
 
             Assert.Throws<FormatException>(() => p.birthday = "01.06.1970");
+
+            // The stored text stays Gregorian whatever calendar the culture uses.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+                p.birthdayDateTime = new DateTime(1981, 5, 1);
+                Assert.Equal("1981.05.01", p.birthday);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
