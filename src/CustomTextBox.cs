@@ -1,20 +1,12 @@
-using System.Windows;
 using System.Windows.Controls;
 
 namespace BPA
 {
     /// <summary>
-    /// The note cell of the readings list: a TextBox that also carries the bpm_id of its reading.
+    /// The note cell of the readings list: a TextBox that Window1.OnTargetUpdated recognises as
+    /// the editor of its row's note.
     /// </summary>
     public class CustomTextBox : TextBox
     {
-        public static readonly DependencyProperty Bpm_idProperty =
-            DependencyProperty.Register("Bpm_id", typeof(string), typeof(CustomTextBox));
-
-        public string Bpm_id
-        {
-            get { return (string)GetValue(Bpm_idProperty); }
-            set { SetValue(Bpm_idProperty, value); }
-        }
     }
 }
