@@ -26,7 +26,7 @@ namespace BPA
         {           
             var grid = new Grid();
             // An alpha of 128 out of 255 gives about 50% opacity.
-            grid.Background = new SolidColorBrush(Color.FromArgb((byte)128, (byte)0, (byte)0, (byte)0));
+            grid.Background = new SolidColorBrush(Color.FromArgb(128, 0, 0, 0));
             
             var content = owner.Content as UIElement;
             // The content is detached first because a UIElement can have only one logical parent.

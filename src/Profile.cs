@@ -463,8 +463,7 @@ namespace BPA
 			{
                 if(unit_type == 1)
                 {
-                    double w = weight;
-                    return w.ToString("f1");
+                    return weight.ToString("f1");
                 }
                 if (unit_type == 0)
                 {

@@ -296,7 +296,7 @@ namespace BPA
             if (!Directory.Exists(SavePath))
                 Directory.CreateDirectory(SavePath);
 
-            SelectProfileMail = this.ini.IniReadValue("Setting", "SelectProfileMail", StettingFilename); ;
+            SelectProfileMail = this.ini.IniReadValue("Setting", "SelectProfileMail", StettingFilename);
 
             // DataContext and the range indexes are set before InitializeComponent, so the XAML
             // bindings read these values on their first pass.
@@ -395,7 +395,7 @@ namespace BPA
             this.BPMStatus = new BPMStatus();
 
             // Birthdays cannot be picked after today.
-            this.dobCalendar.DisplayDateEnd = new DateTime?(System.DateTime.Now);
+            this.dobCalendar.DisplayDateEnd = System.DateTime.Now;
         }
 
         /// <summary>
@@ -647,7 +647,6 @@ namespace BPA
             ScrollableView.DataContext = bpGraphViewModel;
 
             List<FinancialData> BPdataLists = new List<FinancialData>();
-            BPdataLists.Clear();
 
             // 依日期排序
             SortDescriptionCollection sdc = DataListView.Items.SortDescriptions;
@@ -818,7 +817,7 @@ namespace BPA
             App.Current.MainWindow.Width = 1046;
 
             WindowInteropHelper helper = new WindowInteropHelper(Window.GetWindow(this));
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle((IntPtr)helper.Handle);
+            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle(helper.Handle);
 
             System.Console.WriteLine(screen.WorkingArea.Height.ToString());
             System.Console.WriteLine(screen.WorkingArea.Width.ToString());
@@ -1242,8 +1241,6 @@ namespace BPA
 
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                BPAHid.BPAGeneration curg = this.bpaHid.CurrentBPAGeneration;
-
                 this.Cursor = System.Windows.Input.Cursors.Arrow;
 
                 System.Console.WriteLine("Cmd: " + e.CurrentCmd.ToString());
@@ -1452,7 +1449,6 @@ namespace BPA
 
                     //一次塞入
                     List<BPM> bpmHelp = new List<BPM>();
-                    bpmHelp.Clear();
                     for (int i = 0; i < allData.Count; i++)
                     {
 
@@ -2324,7 +2320,7 @@ namespace BPA
                 {
                     Double feet;
                     Double.TryParse(((TextBox)sender).Text, out feet);
-                    SelectProfile.height = ((double)(feet * 12)) * 2.54;
+                    SelectProfile.height = feet * 12 * 2.54;
                 }
                 if (index != -1)
                 {
@@ -2333,7 +2329,7 @@ namespace BPA
                     Double Inch;
                     Double.TryParse(this.height_TempString.Substring(index + 1), out Inch);
 
-                    SelectProfile.height = ((double)(Foot * 12) + Inch) * 2.54;
+                    SelectProfile.height = (Foot * 12 + Inch) * 2.54;
                 }
 
             }
@@ -2474,9 +2470,9 @@ namespace BPA
                 }
 
                 num5++;
-                num += (double)b.sys;
-                num2 += (double)b.dia;
-                num3 += (double)b.pul;
+                num += b.sys;
+                num2 += b.dia;
+                num3 += b.pul;
                 // In the USA region IHB readings are counted into padCount and afibCount stays 0.
                 // The overview shows padCount as the IHB count there.
                 if (Properties.Settings.Default.Region == "USA")
@@ -2504,9 +2500,9 @@ namespace BPA
             {
                 // Adding 0.5 before the cast rounds half up, since the values are not negative:
                 // sys 120 and 121 average 120.5, plus 0.5 gives 121.0, and the cast gives 121.
-                int averageSys = (int)(num / (double)num5 + 0.5);
-                int averageDia = (int)(num2 / (double)num5 + 0.5);
-                int averagePulse = (int)(num3 / (double)num5 + 0.5);
+                int averageSys = (int)(num / num5 + 0.5);
+                int averageDia = (int)(num2 / num5 + 0.5);
+                int averagePulse = (int)(num3 / num5 + 0.5);
                 viewModelString.averageSys = averageSys;
                 viewModelString.averageDia = averageDia;
                 viewModelString.averagePulse = averagePulse;
@@ -2542,7 +2538,6 @@ namespace BPA
                 }
 
                 List<FinancialData> BPdataLists = new List<FinancialData>();
-                BPdataLists.Clear();
                 foreach (BPM b in collectionViewSource.View)
                 {
                     if (b.dateTime.Year != 1970)
@@ -3481,7 +3476,6 @@ namespace BPA
 
                 List<BPM> DataForPDF = new List<BPM>();
 
-                DataForPDF.Clear();
                 foreach (BPM b in collectionViewSource.View)
                 {
                     DataForPDF.Add(b);
@@ -3672,8 +3666,6 @@ namespace BPA
         private void Tab2_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             e.Handled = true;
-            int currentIndex = Tabs1.Items.IndexOf(Tabs1.SelectedContent);
-
             Tabs1.SelectedIndex = 2;
         }
 
@@ -3711,7 +3703,7 @@ namespace BPA
             Double _doubletemp = 0.0;
             if (!Double.TryParse(((TextBox)sender).Text, out _doubletemp))
             {
-                SelectProfile.weight = (double)0;
+                SelectProfile.weight = 0;
             }
 
             // 重新賦值
@@ -4007,7 +3999,6 @@ namespace BPA
             if (File.Exists(filename))
             {
                 List<BPM> temp_BPMlist = new List<BPM>();
-                temp_BPMlist.Clear();
 
                 XmlDocument doc = new XmlDocument();
                 // With XmlResolver set to null, Load does not fetch external resources the file
@@ -4079,26 +4070,26 @@ namespace BPA
                             // and b_measurementMode into the afib position.
                             if (MeasureNode_child.Name.ToString() == ("Arrhythmia"))
                             {
-                                if (int.Parse(MeasureNode_child.InnerText) == (int)0)
+                                if (int.Parse(MeasureNode_child.InnerText) == 0)
                                 {
                                     b_cuff_ok = 0;
                                     b_measurementMode = 0;
                                 }
 
-                                if (int.Parse(MeasureNode_child.InnerText) == (int)1)
+                                if (int.Parse(MeasureNode_child.InnerText) == 1)
                                 {
                                     b_cuff_ok = 1;
                                 }
-                                if (int.Parse(MeasureNode_child.InnerText) == (int)4)
+                                if (int.Parse(MeasureNode_child.InnerText) == 4)
                                 {
                                     b_measurementMode = 1;
                                 }
 
-                                if (int.Parse(MeasureNode_child.InnerText) == (int)2)
+                                if (int.Parse(MeasureNode_child.InnerText) == 2)
                                 {
                                     b_cuff_ok = 2;
                                 }
-                                if (int.Parse(MeasureNode_child.InnerText) == (int)5)
+                                if (int.Parse(MeasureNode_child.InnerText) == 5)
                                 {
                                     b_measurementMode = 2;
                                 }
@@ -4106,7 +4097,7 @@ namespace BPA
 
                             if (MeasureNode_child.Name.ToString() == ("MAM"))
                             {
-                                if (int.Parse(MeasureNode_child.InnerText) == (int)0)
+                                if (int.Parse(MeasureNode_child.InnerText) == 0)
                                 {
                                     bPMInfo_3g.Mam = false;
                                     bPMInfo_3g.MeasurementMode = BPData3g.MeasurementModeEnum.single;
@@ -4226,7 +4217,7 @@ namespace BPA
             if (WpfMessageBox.Show(LocalizeHelper.GetLocalizedString("Delete_data", "Strings"), LocalizeHelper.GetLocalizedString("Confirm_to_delete_data?", "Strings"), MessageBoxButton.YesNo, MessageBoxImage.Delete) == MessageBoxResult.Yes)
             {
                 //sender--> Button --> DataContext --> databinding -->BPM dataitem
-                BPM button = ((sender as Button)).DataContext as BPM;
+                BPM button = (sender as Button).DataContext as BPM;
 
                 SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
                 SetSqliteConnectionStringBuilder(_obj);
@@ -4296,8 +4287,6 @@ namespace BPA
         /// </summary>
         private void ExportButton_Click(object sender, RoutedEventArgs e)
         {
-            DateTime date_now = System.DateTime.Now;
-
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.DefaultExt = ".bak";
             saveFileDialog.Filter = "backup file|*.bak";
