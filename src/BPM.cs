@@ -502,10 +502,9 @@ namespace BPA
         }
 
 
-        public string StettingFilename = @"C:\Contoso\BPA+\Setting.ini";
+        public string SettingFilename = @"C:\Contoso\BPA+\Setting.ini";
         SetupIniIP ini = new SetupIniIP();
 
-        //Pair role 2
         public BPM(int AccountID, int AccountID_cloud, string Bpm_id, string User_id, string Date, int Sys, int Dia, int Pul, int Pad, int Afib, int Mode, int Cuff_ok, string Device_model, string Note,
             string Reserve1, string Reserve2, string Reserve3, string Reserve4, string Reserve5, string Reserve6)
         {
@@ -553,7 +552,6 @@ namespace BPA
             }
         }
 
-        //Pair role 1
         public BPM()
         {
             // Strings start as "" rather than null, so the Equals calls on device_model in the

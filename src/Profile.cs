@@ -145,7 +145,7 @@ namespace BPA
         }
 
         SetupIniIP ini = new SetupIniIP();
-        public string StettingFilename = @"C:\VendorApps\BPA+\Setting.ini";
+        public string SettingFilename = @"C:\VendorApps\BPA+\Setting.ini";
 
         private double _height;
         public double height
@@ -553,7 +553,7 @@ namespace BPA
             this.reserve6 = "";
             this.genderString = "";
             this.genderImageSource = "";
-            if (ini.IniReadValue("Setting", "Region", StettingFilename) == "USA")
+            if (ini.IniReadValue("Setting", "Region", SettingFilename) == "USA")
             {
                 unit_type = 0;
                 date_format = 0;

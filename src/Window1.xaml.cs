@@ -105,7 +105,7 @@ namespace BPA
         private ImageBrush TableItem3_Selected;
         private ImageBrush TableItem4_Selected;
 
-        public String StettingFilename = @"C:\VendorApps\BPA+\Setting.ini";
+        public String SettingFilename = @"C:\VendorApps\BPA+\Setting.ini";
         private SetupIniIP ini = new SetupIniIP();
         private System.Timers.Timer timerCheckVer;
         private int timerCheckVer_Count;
@@ -256,13 +256,13 @@ namespace BPA
             // With no region saved, the region dialog is shown once. If it is still empty
             // afterwards, the application shuts down. Shutdown does not return from this
             // constructor, so the remaining setup still runs.
-            if (this.ini.IniReadValue("Setting", "Region", StettingFilename) == "")
+            if (this.ini.IniReadValue("Setting", "Region", SettingFilename) == "")
             {
                 AppType appType = new AppType();
                 appType.ShowDialog();
             }
 
-            if (this.ini.IniReadValue("Setting", "Region", StettingFilename) == "")
+            if (this.ini.IniReadValue("Setting", "Region", SettingFilename) == "")
             {
                 Application.Current.Shutdown();
             }
@@ -284,7 +284,7 @@ namespace BPA
 
             // The test update feed is used only when the Test/UpdateChecker ini value is exactly
             // "true".
-            if (this.ini.IniReadValue("Test", "UpdateChecker", StettingFilename) == "true")
+            if (this.ini.IniReadValue("Test", "UpdateChecker", SettingFilename) == "true")
             {
                 AutoUpdater.Start("https://updates.vendor-site.example/bpa-test/AutoCheck.xml");
             }
@@ -296,7 +296,7 @@ namespace BPA
             if (!Directory.Exists(SavePath))
                 Directory.CreateDirectory(SavePath);
 
-            SelectProfileMail = this.ini.IniReadValue("Setting", "SelectProfileMail", StettingFilename);
+            SelectProfileMail = this.ini.IniReadValue("Setting", "SelectProfileMail", SettingFilename);
 
             // DataContext and the range indexes are set before InitializeComponent, so the XAML
             // bindings read these values on their first pass.
@@ -311,7 +311,7 @@ namespace BPA
             // Named controls exist only after InitializeComponent, so the region layout has to
             // follow it. Settings.Default.Region is set from the ini value on every start and
             // drives every region check in this window: "USA" or "Others".
-            if (this.ini.IniReadValue("Setting", "Region", StettingFilename) == "USA")
+            if (this.ini.IniReadValue("Setting", "Region", SettingFilename) == "USA")
             {
                 Properties.Settings.Default.Region = "USA";
                 this.bg_irregular_IHB_Logo.Visibility = Visibility.Visible;
@@ -561,10 +561,10 @@ namespace BPA
         {
             SelectProfile = null;
 
-            SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-            SetSqliteConnectionStringBuilder(_obj);
+            SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+            SetSqliteConnectionStringBuilder(builder);
 
-            using (IDbConnection cnn = new SqliteConnection(_obj.ToString()))
+            using (IDbConnection cnn = new SqliteConnection(builder.ToString()))
             {
                 foreach (Profile userprofile in cnn.Query<Profile>("SELECT * FROM ProfileList"))
                 {
@@ -603,10 +603,10 @@ namespace BPA
 
             BPMlist.Clear();
 
-            SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-            SetSqliteConnectionStringBuilder(_obj);
+            SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+            SetSqliteConnectionStringBuilder(builder);
 
-            using (IDbConnection cnn = new SqliteConnection(_obj.ToString()))
+            using (IDbConnection cnn = new SqliteConnection(builder.ToString()))
             {
                 if (SelectProfile != null)
                 {
@@ -1156,13 +1156,13 @@ namespace BPA
                     {
                         Dispatcher.BeginInvoke(new Action(delegate ()
                         {
-                            ObservableCollection<Profile> my1 = new ObservableCollection<Profile>();
+                            ObservableCollection<Profile> profiles = new ObservableCollection<Profile>();
                             foreach (Profile userprofile in allProfile)
                             {
-                                my1.Add(userprofile);
+                                profiles.Add(userprofile);
                             }
 
-                            SelectProfileToDownload selectProfileToDownload = new SelectProfileToDownload(my1);
+                            SelectProfileToDownload selectProfileToDownload = new SelectProfileToDownload(profiles);
                             selectProfileToDownload.Owner = this;
 
                             selectProfileToDownload.DataListView.SelectedItem = SelectProfile;
@@ -1191,15 +1191,15 @@ namespace BPA
         /// file with the key when db_encrypt_flag is set, and the plain file otherwise.
         /// db_encrypt_flag is false only after a failed migration.
         /// </summary>
-        private void SetSqliteConnectionStringBuilder(SqliteConnectionStringBuilder obj)
+        private void SetSqliteConnectionStringBuilder(SqliteConnectionStringBuilder builder)
         {
-            obj.DataSource = db_encrypt_Path;
-            obj.Mode = SqliteOpenMode.ReadWriteCreate;
-            obj.Password = db_PassWord;
+            builder.DataSource = db_encrypt_Path;
+            builder.Mode = SqliteOpenMode.ReadWriteCreate;
+            builder.Password = db_PassWord;
             if (!db_encrypt_flag)
             {
-                obj.DataSource = db_Path;
-                obj.Password = "";
+                builder.DataSource = db_Path;
+                builder.Password = "";
             }
         }
 
@@ -1312,8 +1312,8 @@ namespace BPA
 
                                 DeviceInfo4gParser tmpDeviceInfoParser = this.deviceInfoParser as DeviceInfo4gParser;
                                 MicrolifeHid.Decode.Device4g.Device4gUserIdAndVerDataStruct userIdAndVerStruct;
-                                MicrolifeHid.Decode.Device4g.ONOFFOption NoOption;
-                                if (tmpDeviceInfoParser.ParseUserIdAndVer(this.currentRawData, out userIdAndVerStruct, out NoOption))
+                                MicrolifeHid.Decode.Device4g.ONOFFOption options;
+                                if (tmpDeviceInfoParser.ParseUserIdAndVer(this.currentRawData, out userIdAndVerStruct, out options))
                                 {
                                     if (userIdAndVerStruct.UserId != null)
                                     {
@@ -1329,38 +1329,38 @@ namespace BPA
                                     this.tb_rawData.Text += "\n" ;
                                     this.tb_rawData.Text += string.Format("Option:");
                                     this.tb_rawData.Text += "\n";
-                                    if (NoOption.DeviceID)
+                                    if (options.DeviceID)
                                     {
                                         this.tb_rawData.Text += (string.Format("DeviceID: ON"));
                                         this.tb_rawData.Text += "\n";
                                     }
-                                    if (NoOption.Tubeless)
+                                    if (options.Tubeless)
                                     {
                                         this.tb_rawData.Text += (string.Format("Tubeless: ON"));
                                         this.tb_rawData.Text += "\n";
                                     }
-                                    if (NoOption.SingleCycleAfib)
+                                    if (options.SingleCycleAfib)
                                     {
                                         this.tb_rawData.Text += (string.Format("SingleCycleAfib: ON"));
                                         this.tb_rawData.Text += "\n";
                                     }
-                                    if (NoOption.Ambient)
+                                    if (options.Ambient)
                                     {
                                         this.tb_rawData.Text += (string.Format("Ambient: ON"));
                                         this.tb_rawData.Text += "\n";
                                     }
-                                    if (NoOption.MAM)
+                                    if (options.MAM)
                                     {
                                         this.tb_rawData.Text += (string.Format("MAM: ON"));
                                         this.tb_rawData.Text += "\n";
                                     }
-                                    if (NoOption.NormalAfib)
+                                    if (options.NormalAfib)
                                     {
                                         this.tb_rawData.Text += (string.Format("NormalAfib: ON"));
                                         this.tb_rawData.Text += "\n";
 
                                     }
-                                    if (NoOption.IHB)
+                                    if (options.IHB)
                                     {
                                         this.tb_rawData.Text += (string.Format("IHB: ON"));
                                         this.tb_rawData.Text += "\n";
@@ -1609,9 +1609,9 @@ namespace BPA
                                     {
                                         DateTime combineDate = DateTime.ParseExact(this.allData[i].MeasureDateTime, "yyyy/MM/dd HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
-                                        BPM bPMax = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm", CultureInfo.InvariantCulture), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, i_IHB, i_Afib, i_measurementMode, i_cuff_ok, b_device_model, "", "", "", "", "", "", "");
+                                        BPM data = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm", CultureInfo.InvariantCulture), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, i_IHB, i_Afib, i_measurementMode, i_cuff_ok, b_device_model, "", "", "", "", "", "", "");
 
-                                        if (BPMlist.Contains(bPMax))
+                                        if (BPMlist.Contains(data))
                                         {
                                             System.Console.WriteLine("Contains");
                                             continue;
@@ -1620,15 +1620,15 @@ namespace BPA
                                         {
                                             if (Properties.Settings.Default.Region == "USA")
                                             {
-                                                bPMax.Region_USA = true;
+                                                data.Region_USA = true;
                                             }
                                             else
                                             {
-                                                bPMax.Region_USA = false;
+                                                data.Region_USA = false;
                                             }
 
-                                            bpmHelp.Add(bPMax);
-                                            this.BPMlist.Add(bPMax);
+                                            bpmHelp.Add(data);
+                                            this.BPMlist.Add(data);
                                         }
                                     }
                                     catch (FormatException)
@@ -1643,9 +1643,9 @@ namespace BPA
                                     {
                                         DateTime combineDate = DateTime.ParseExact("1970/01/01 00:00", "yyyy/MM/dd HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
-                                        BPM bPMax = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm", CultureInfo.InvariantCulture), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, i_IHB, i_Afib, i_measurementMode, i_cuff_ok, b_device_model, "", "", "", "", "", "", "");
+                                        BPM data = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm", CultureInfo.InvariantCulture), "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), (int)this.allData[i].Systole, (int)this.allData[i].Diastole, (int)this.allData[i].Pulse, i_IHB, i_Afib, i_measurementMode, i_cuff_ok, b_device_model, "", "", "", "", "", "", "");
 
-                                        if (BPMlist.Contains(bPMax))
+                                        if (BPMlist.Contains(data))
                                         {
                                             System.Console.WriteLine("Contains");
                                             continue;
@@ -1654,15 +1654,15 @@ namespace BPA
                                         {
                                             if (Properties.Settings.Default.Region == "USA")
                                             {
-                                                bPMax.Region_USA = true;
+                                                data.Region_USA = true;
                                             }
                                             else
                                             {
-                                                bPMax.Region_USA = false;
+                                                data.Region_USA = false;
                                             }
 
-                                            bpmHelp.Add(bPMax);
-                                            this.BPMlist.Add(bPMax);
+                                            bpmHelp.Add(data);
+                                            this.BPMlist.Add(data);
 
                                         }
                                     }
@@ -1678,19 +1678,19 @@ namespace BPA
 
                     // All new readings go in as one transaction, so an insert error leaves none of
                     // this download in the database, though they were already added to BPMlist.
-                    SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                    SetSqliteConnectionStringBuilder(_obj);
+                    SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                    SetSqliteConnectionStringBuilder(builder);
 
-                    using (SqliteConnection cnn = new SqliteConnection(_obj.ToString()))
+                    using (SqliteConnection cnn = new SqliteConnection(builder.ToString()))
                     {
                         cnn.Open();
                         using (SqliteTransaction transaction = cnn.BeginTransaction())
                         {
                             // Positional insert: the 20 parameters must follow the BPMList column
                             // order created in InitSQLite_encrypt_Db.
-                            string inSertString = "INSERT INTO BPMList VALUES (@accountID,@accountID_cloud,@bpm_id, @user_id, @date, @sys, @dia, @pul, @pad, @afib, @mode, @cuff_ok, @device_model, @note, @reserve1, @reserve2, @reserve3, @reserve4, @reserve5, @reserve6)";
+                            string insertString = "INSERT INTO BPMList VALUES (@accountID,@accountID_cloud,@bpm_id, @user_id, @date, @sys, @dia, @pul, @pad, @afib, @mode, @cuff_ok, @device_model, @note, @reserve1, @reserve2, @reserve3, @reserve4, @reserve5, @reserve6)";
 
-                            cnn.Execute(inSertString, bpmHelp, transaction);
+                            cnn.Execute(insertString, bpmHelp, transaction);
                             transaction.Commit();
                         }
                     }
@@ -1725,13 +1725,13 @@ namespace BPA
 
                         Dispatcher.BeginInvoke(new Action(delegate ()
                         {
-                            ObservableCollection<Profile> my1 = new ObservableCollection<Profile>();
+                            ObservableCollection<Profile> profiles = new ObservableCollection<Profile>();
                             foreach (Profile userprofile in allProfile)
                             {
-                                my1.Add(userprofile);
+                                profiles.Add(userprofile);
                             }
 
-                            SelectProfileToDownload selectProfileToDownload = new SelectProfileToDownload(my1);
+                            SelectProfileToDownload selectProfileToDownload = new SelectProfileToDownload(profiles);
                             selectProfileToDownload.Owner = this;
 
                             selectProfileToDownload.DataListView.SelectedItem = SelectProfile;
@@ -1776,11 +1776,11 @@ namespace BPA
         }
 
         // Function for set some data or layout according to SelectProfile;
-        public void SetSelectProfile(Profile file)
+        public void SetSelectProfile(Profile profile)
         {
-            if (file == null)
+            if (profile == null)
             {
-                this.ini.IniWriteValue("Setting", "SelectProfileMail", "", StettingFilename);
+                this.ini.IniWriteValue("Setting", "SelectProfileMail", "", SettingFilename);
                 Global.DateFormat = 0;
                 Global.TimeFormat = 0;
 
@@ -1805,19 +1805,19 @@ namespace BPA
                 btnDeletePatient.Visibility = Visibility.Visible;
                 // Sync is enabled only for a saved profile with a device connected. With a null
                 // profile it was disabled in the branch above.
-                if (this.BPMStatus != null && this.BPMStatus.HidConnected && file.IsSaved)
+                if (this.BPMStatus != null && this.BPMStatus.HidConnected && profile.IsSaved)
                 {
                     EnableSyncBtn();
                 }
    
-                this.ini.IniWriteValue("Setting", "SelectProfileMail", file.email, StettingFilename);
-                Global.DateFormat = file.date_format;
-                Global.TimeFormat = file.time_format;
+                this.ini.IniWriteValue("Setting", "SelectProfileMail", profile.email, SettingFilename);
+                Global.DateFormat = profile.date_format;
+                Global.TimeFormat = profile.time_format;
 
                 ResetUIDateFormat();
             }
 
-            SelectProfile = file;
+            SelectProfile = profile;
 
             this.ProfileGrid.DataContext = SelectProfile;
             this.SettingsGrid.DataContext = SelectProfile;
@@ -1927,10 +1927,10 @@ namespace BPA
                 {
                     allProfile.Remove(SelectProfile);
 
-                    SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                    SetSqliteConnectionStringBuilder(_obj);
+                    SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                    SetSqliteConnectionStringBuilder(builder);
 
-                    using (SqliteConnection cnn = new SqliteConnection(_obj.ToString()))
+                    using (SqliteConnection cnn = new SqliteConnection(builder.ToString()))
                     {
                         cnn.Open();
                         using (SqliteTransaction transaction = cnn.BeginTransaction())
@@ -1979,10 +1979,10 @@ namespace BPA
 
             if (SelectProfile != null)
             {
-                SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                SetSqliteConnectionStringBuilder(_obj);
+                SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                SetSqliteConnectionStringBuilder(builder);
 
-                using (IDbConnection cnn = new SqliteConnection(_obj.ToString()))
+                using (IDbConnection cnn = new SqliteConnection(builder.ToString()))
                 {
                     // The email is the lookup key. An existing row is updated; otherwise a new row
                     // is inserted and its SQLite-assigned accountID is copied back, because
@@ -2028,10 +2028,10 @@ namespace BPA
         /// </summary>
         private void btnSaveSetting_Click(object sender, RoutedEventArgs e)
         {
-            SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-            SetSqliteConnectionStringBuilder(_obj);
+            SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+            SetSqliteConnectionStringBuilder(builder);
 
-            using (IDbConnection cnn = new SqliteConnection(_obj.ToString()))
+            using (IDbConnection cnn = new SqliteConnection(builder.ToString()))
             {
                 // 不可save name / gender / height / weight
                 string str = "update ProfileList set unit_type=@unit_type,sys_threshold=@sys_threshold,dia_threshold=@dia_threshold, date_format =@date_format, time_format =@time_format, morning_range =@morning_range, evening_range =@evening_range, region =@region, auto_clear =@auto_clear where email =@email";
@@ -2138,10 +2138,10 @@ namespace BPA
                 // 第3頁 離開或選其他人
                 if (this.Tabs1.SelectedIndex != 2)
                 {
-                    SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                    SetSqliteConnectionStringBuilder(_obj);
+                    SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                    SetSqliteConnectionStringBuilder(builder);
 
-                    using (IDbConnection cnn = new SqliteConnection(_obj.ToString()))
+                    using (IDbConnection cnn = new SqliteConnection(builder.ToString()))
                     {
                         foreach (Profile userprofile in cnn.Query<Profile>("SELECT * FROM ProfileList WHERE email=@email", SelectProfile))
                         {
@@ -2175,10 +2175,10 @@ namespace BPA
                 // 第四頁 離開
                 if (this.Tabs1.SelectedIndex != 3)
                 {
-                    SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                    SetSqliteConnectionStringBuilder(_obj);
+                    SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                    SetSqliteConnectionStringBuilder(builder);
 
-                    using (IDbConnection cnn = new SqliteConnection(_obj.ToString()))
+                    using (IDbConnection cnn = new SqliteConnection(builder.ToString()))
                     {
                         foreach (Profile userprofile in cnn.Query<Profile>("SELECT * FROM ProfileList WHERE email=@email", SelectProfile))
                         {
@@ -2448,16 +2448,16 @@ namespace BPA
             Global.Count = Global.Count + 1;
             System.Console.WriteLine("Global Count " + Global.Count.ToString());
 
-            double num = 0.0;
-            double num2 = 0.0;
-            double num3 = 0.0;
-            int num4 = 0;
+            double sumSys = 0.0;
+            double sumDia = 0.0;
+            double sumPulse = 0.0;
+            int afibCount = 0;
             int padCount = 0;
-            int num5 = 0;
+            int count = 0;
             DateTime MaxDateTime = default(DateTime);
             foreach (BPM b in collectionViewSource.View)
             {
-                if (num5 == 0)
+                if (count == 0)
                 {
                     MaxDateTime = b.dateTime;
                 }
@@ -2469,10 +2469,10 @@ namespace BPA
                     }
                 }
 
-                num5++;
-                num += b.sys;
-                num2 += b.dia;
-                num3 += b.pul;
+                count++;
+                sumSys += b.sys;
+                sumDia += b.dia;
+                sumPulse += b.pul;
                 // In the USA region IHB readings are counted into padCount and afibCount stays 0.
                 // The overview shows padCount as the IHB count there.
                 if (Properties.Settings.Default.Region == "USA")
@@ -2486,7 +2486,7 @@ namespace BPA
                 {
                     if (b.Bool_afib)
                     {
-                        num4++;
+                        afibCount++;
                     }
 
                     if (b.Bool_pad)
@@ -2495,18 +2495,18 @@ namespace BPA
                     }
                 }
             }
-            viewModelString.totalMeasurements = num5;
-            if (num5 != 0)
+            viewModelString.totalMeasurements = count;
+            if (count != 0)
             {
                 // Adding 0.5 before the cast rounds half up, since the values are not negative:
                 // sys 120 and 121 average 120.5, plus 0.5 gives 121.0, and the cast gives 121.
-                int averageSys = (int)(num / num5 + 0.5);
-                int averageDia = (int)(num2 / num5 + 0.5);
-                int averagePulse = (int)(num3 / num5 + 0.5);
+                int averageSys = (int)(sumSys / count + 0.5);
+                int averageDia = (int)(sumDia / count + 0.5);
+                int averagePulse = (int)(sumPulse / count + 0.5);
                 viewModelString.averageSys = averageSys;
                 viewModelString.averageDia = averageDia;
                 viewModelString.averagePulse = averagePulse;
-                viewModelString.afibCount = num4;
+                viewModelString.afibCount = afibCount;
                 viewModelString.padCount = padCount;
 
                 viewModelString.lastMeasurementTime = DateToString(MaxDateTime);
@@ -2862,10 +2862,10 @@ namespace BPA
         {
             lock(locker)
             {
-                SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                SetSqliteConnectionStringBuilder(_obj);
+                SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                SetSqliteConnectionStringBuilder(builder);
 
-                using (SqliteConnection cnn = new SqliteConnection(_obj.ToString()))
+                using (SqliteConnection cnn = new SqliteConnection(builder.ToString()))
                 {
                     cnn.Open();
                     using (SqliteTransaction transaction = cnn.BeginTransaction())
@@ -2889,10 +2889,10 @@ namespace BPA
         {
             if (SelectProfile != null)
             {
-                SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                SetSqliteConnectionStringBuilder(_obj);
+                SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                SetSqliteConnectionStringBuilder(builder);
 
-                using (IDbConnection cnn = new SqliteConnection(_obj.ToString()))
+                using (IDbConnection cnn = new SqliteConnection(builder.ToString()))
                 {
                     foreach (Profile userprofile in cnn.Query<Profile>("SELECT * FROM ProfileList WHERE email=@email", SelectProfile))
                     {
@@ -2921,21 +2921,21 @@ namespace BPA
                     cnn.Close();
                 }
             }
-            ObservableCollection<Profile> my1 = new ObservableCollection<Profile>();
+            ObservableCollection<Profile> profiles = new ObservableCollection<Profile>();
 
             foreach (Profile userprofile in allProfile)
             {
-                my1.Add(userprofile);
+                profiles.Add(userprofile);
             }
 
-            SelectProfileToDownload createProflie = new SelectProfileToDownload(my1);
-            createProflie.Owner = this;
+            SelectProfileToDownload selectProfileToDownload = new SelectProfileToDownload(profiles);
+            selectProfileToDownload.Owner = this;
 
-            createProflie.DataListView.SelectedItem = SelectProfile;
-            createProflie.DataListView.ScrollIntoView(createProflie.DataListView.SelectedItem);
+            selectProfileToDownload.DataListView.SelectedItem = SelectProfile;
+            selectProfileToDownload.DataListView.ScrollIntoView(selectProfileToDownload.DataListView.SelectedItem);
 
             isShowCreateProfileWindow = true;
-            createProflie.ShowDialog();
+            selectProfileToDownload.ShowDialog();
             isShowCreateProfileWindow = false;
         }
 
@@ -3500,12 +3500,12 @@ namespace BPA
         {
             if (collectionViewSource != null)
             {
-                int num = 0;
+                int count = 0;
                 DateTime MaxDateTime = DateTime.MinValue;
 
                 foreach (BPM b in collectionViewSource.View)
                 {
-                    if (num == 0)
+                    if (count == 0)
                     {
                         MaxDateTime = b.dateTime;
                     }
@@ -3516,10 +3516,10 @@ namespace BPA
                             MaxDateTime = b.dateTime;
                         }
                     }
-                    num++;
+                    count++;
                 }
 
-                if (num != 0)
+                if (count != 0)
                 {
                     viewModelString.lastMeasurementTime = DateToString(MaxDateTime);
 
@@ -3828,7 +3828,7 @@ namespace BPA
             {
                 if (WpfMessageBox.Show(LocalizeHelper.GetLocalizedString("Import_data", "Strings"), LocalizeHelper.GetLocalizedString("Import_BPA_data?", "Strings"), MessageBoxButton.YesNo, MessageBoxImage.Save) == MessageBoxResult.Yes)
                 {
-                    Boolean passwordExepected = false;
+                    Boolean passwordExpected = false;
 
                     SQLiteConnectionStringBuilder backupConnectionString = new SQLiteConnectionStringBuilder();
                     backupConnectionString.DataSource = openFileDlg.FileName;
@@ -3842,32 +3842,32 @@ namespace BPA
                         try
                         {
                             cnn.Query<BPM>("SELECT * FROM BPMList");
-                            passwordExepected = false;
+                            passwordExpected = false;
                         }
                         catch
                         {
-                            passwordExepected = true;
+                            passwordExpected = true;
                         }
 
                         cnn.Close();
                     }
 
-                    SqliteConnectionStringBuilder obj_new = new SqliteConnectionStringBuilder();
-                    obj_new.DataSource = openFileDlg.FileName;
-                    if (passwordExepected)
+                    SqliteConnectionStringBuilder backupBuilder = new SqliteConnectionStringBuilder();
+                    backupBuilder.DataSource = openFileDlg.FileName;
+                    if (passwordExpected)
                     {
-                        obj_new.Password = db_PassWord;
+                        backupBuilder.Password = db_PassWord;
                     }
 
-                    SqliteConnectionStringBuilder obj_old = new SqliteConnectionStringBuilder();
-                    SetSqliteConnectionStringBuilder(obj_old);
+                    SqliteConnectionStringBuilder localBuilder = new SqliteConnectionStringBuilder();
+                    SetSqliteConnectionStringBuilder(localBuilder);
 
-                    using (SqliteConnection newcnn = new SqliteConnection(obj_old.ToString()))
+                    using (SqliteConnection localCnn = new SqliteConnection(localBuilder.ToString()))
                     {
-                        using (SqliteConnection cnn = new SqliteConnection(obj_new.ToString()))
+                        using (SqliteConnection cnn = new SqliteConnection(backupBuilder.ToString()))
                         {
                             cnn.Open();
-                            newcnn.Open();
+                            localCnn.Open();
 
                             var BPMlist_Temp = cnn.Query<BPM>("SELECT * FROM BPMList");
                             List<BPM> temp_BPMlist = new List<BPM>();
@@ -3889,16 +3889,16 @@ namespace BPA
                                 {
                                     System.Console.WriteLine("find equal profile");
 
-                                    Profile tmppp = allProfile.Find(x => x.email.Equals(tmp.email));
+                                    Profile localProfile = allProfile.Find(x => x.email.Equals(tmp.email));
 
                                     List<BPM> tmpBpms = backupBpms[tmp.accountID].ToList();
 
                                     foreach (BPM tmpBpm in tmpBpms)
                                     { 
-                                        tmpBpm.accountID = tmppp.accountID;
+                                        tmpBpm.accountID = localProfile.accountID;
                                     }
 
-                                    tmp.accountID = tmppp.accountID;
+                                    tmp.accountID = localProfile.accountID;
                                 }
                                 else
                                 {
@@ -3907,10 +3907,10 @@ namespace BPA
                             }
 
                             //確認不存在users資訊
-                            List<int> tmpint = new List<int>();
-                            foreach (Profile tmpp in allProfile)
+                            List<int> usedAccountIDs = new List<int>();
+                            foreach (Profile profile in allProfile)
                             {
-                                tmpint.Add(tmpp.accountID);
+                                usedAccountIDs.Add(profile.accountID);
                             }
 
                             //修正user編號
@@ -3921,13 +3921,13 @@ namespace BPA
                                 // A new profile's accountID is raised until it is unused: a backup
                                 // id 2 with local ids 1, 2 and 3 becomes 4. Its readings follow
                                 // the new id.
-                                while (tmpint.Contains(tmp.accountID))
+                                while (usedAccountIDs.Contains(tmp.accountID))
                                 {
                                     tmp.accountID = tmp.accountID + 1;
                                 }
 
                                 allProfile.Add(tmp);
-                                tmpint.Add(tmp.accountID);
+                                usedAccountIDs.Add(tmp.accountID);
 
                                 // BPM同時更改
                                 foreach (BPM tmpBpm in tmpBpms)
@@ -3937,13 +3937,13 @@ namespace BPA
                             }
 
                             //確認不存在oldBPM資訊
-                            foreach (BPM ttt in newcnn.Query<BPM>("SELECT * FROM BPMList"))
+                            foreach (BPM localBpm in localCnn.Query<BPM>("SELECT * FROM BPMList"))
                             {
                                 // Readings already in the local database, compared after
                                 // relinking, are dropped so they are not inserted twice.
-                                if (temp_BPMlist.Contains(ttt))
+                                if (temp_BPMlist.Contains(localBpm))
                                 {
-                                    temp_BPMlist.Remove(ttt);
+                                    temp_BPMlist.Remove(localBpm);
                                 }
                             }
 
@@ -3960,27 +3960,27 @@ namespace BPA
                             }                           
 
                             // insert data
-                            using (SqliteTransaction transaction = newcnn.BeginTransaction())
+                            using (SqliteTransaction transaction = localCnn.BeginTransaction())
                             {
                                 // REPLACE overwrites any row with the same accountID. The ids
                                 // chosen above are unused, so in practice this inserts. Profiles
                                 // and readings are committed in two separate transactions.
-                                string inSertString = "REPLACE INTO ProfileList VALUES (@accountID,@accountID_cloud,@email,@name,@gender,@birthday,@height,@weight,@unit_type,@sys_threshold,@dia_threshold,@date_format,@time_format,@morning_range,@evening_range,@region,@device_id,@auto_clear,@reserve1,@reserve2,@reserve3 ,@reserve4,@reserve5,@reserve6)";
-                                newcnn.Execute(inSertString, temp_ProfileList, transaction);
+                                string insertString = "REPLACE INTO ProfileList VALUES (@accountID,@accountID_cloud,@email,@name,@gender,@birthday,@height,@weight,@unit_type,@sys_threshold,@dia_threshold,@date_format,@time_format,@morning_range,@evening_range,@region,@device_id,@auto_clear,@reserve1,@reserve2,@reserve3 ,@reserve4,@reserve5,@reserve6)";
+                                localCnn.Execute(insertString, temp_ProfileList, transaction);
 
                                 transaction.Commit();
                             }
 
-                            using (SqliteTransaction transaction = newcnn.BeginTransaction())
+                            using (SqliteTransaction transaction = localCnn.BeginTransaction())
                             {
-                                string inSertString = "INSERT INTO BPMList VALUES (@accountID,@accountID_cloud,@bpm_id, @user_id, @date, @sys, @dia, @pul, @pad, @afib, @mode, @cuff_ok, @device_model, @note, @reserve1, @reserve2, @reserve3, @reserve4, @reserve5, @reserve6)";
-                                newcnn.Execute(inSertString, temp_BPMlist, transaction);
+                                string insertString = "INSERT INTO BPMList VALUES (@accountID,@accountID_cloud,@bpm_id, @user_id, @date, @sys, @dia, @pul, @pad, @afib, @mode, @cuff_ok, @device_model, @note, @reserve1, @reserve2, @reserve3, @reserve4, @reserve5, @reserve6)";
+                                localCnn.Execute(insertString, temp_BPMlist, transaction);
 
                                 transaction.Commit();
                             }
 
                             cnn.Close();
-                            newcnn.Close();
+                            localCnn.Close();
                         }
 
                     }
@@ -4178,17 +4178,17 @@ namespace BPA
                         }
                     }
 
-                    SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                    SetSqliteConnectionStringBuilder(_obj);
+                    SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                    SetSqliteConnectionStringBuilder(builder);
 
-                    using (SqliteConnection cnn = new SqliteConnection(_obj.ToString()))
+                    using (SqliteConnection cnn = new SqliteConnection(builder.ToString()))
                     {
                         cnn.Open();
                         using (SqliteTransaction transaction = cnn.BeginTransaction())
                         {
-                            string inSertString = "INSERT INTO BPMList VALUES (@accountID,@accountID_cloud,@bpm_id, @user_id, @date, @sys, @dia, @pul, @pad, @afib, @mode, @cuff_ok, @device_model, @note, @reserve1, @reserve2, @reserve3, @reserve4, @reserve5, @reserve6)";
+                            string insertString = "INSERT INTO BPMList VALUES (@accountID,@accountID_cloud,@bpm_id, @user_id, @date, @sys, @dia, @pul, @pad, @afib, @mode, @cuff_ok, @device_model, @note, @reserve1, @reserve2, @reserve3, @reserve4, @reserve5, @reserve6)";
 
-                            cnn.Execute(inSertString, temp_BPMlist, transaction);
+                            cnn.Execute(insertString, temp_BPMlist, transaction);
                             transaction.Commit();
                         }
                         cnn.Close();
@@ -4217,23 +4217,23 @@ namespace BPA
             if (WpfMessageBox.Show(LocalizeHelper.GetLocalizedString("Delete_data", "Strings"), LocalizeHelper.GetLocalizedString("Confirm_to_delete_data?", "Strings"), MessageBoxButton.YesNo, MessageBoxImage.Delete) == MessageBoxResult.Yes)
             {
                 //sender--> Button --> DataContext --> databinding -->BPM dataitem
-                BPM button = (sender as Button).DataContext as BPM;
+                BPM dataItem = (sender as Button).DataContext as BPM;
 
-                SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                SetSqliteConnectionStringBuilder(_obj);
+                SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                SetSqliteConnectionStringBuilder(builder);
 
-                using (SqliteConnection cnn = new SqliteConnection(_obj.ToString()))
+                using (SqliteConnection cnn = new SqliteConnection(builder.ToString()))
                 {
                     cnn.Open();
                     using (SqliteTransaction transaction = cnn.BeginTransaction())
                     {
-                        cnn.Execute("DELETE FROM BPMList where bpm_id = @bpm_id and accountID = @accountID", button, transaction);
+                        cnn.Execute("DELETE FROM BPMList where bpm_id = @bpm_id and accountID = @accountID", dataItem, transaction);
                         transaction.Commit();
                     }
                     cnn.Close();
                 }
 
-                BPMlist.Remove(button);
+                BPMlist.Remove(dataItem);
                 RefreshAverage();
             }
         }
@@ -4246,30 +4246,30 @@ namespace BPA
                 {
                     // The selection is copied into an array first, because removing items from
                     // BPMlist changes SelectedItems during the loop.
-                    int num = DataListView.SelectedItems.Count;
-                    BPM[] bPM_tmps = new BPM[num];
+                    int count = DataListView.SelectedItems.Count;
+                    BPM[] selectedItems = new BPM[count];
 
                     int i = 0;
                     foreach (BPM item in DataListView.SelectedItems)
                     {
-                        bPM_tmps[i] = item;
+                        selectedItems[i] = item;
                         i++;
                     }
 
-                    SqliteConnectionStringBuilder _obj = new SqliteConnectionStringBuilder();
-                    SetSqliteConnectionStringBuilder(_obj);
+                    SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+                    SetSqliteConnectionStringBuilder(builder);
 
-                    using (SqliteConnection cnn = new SqliteConnection(_obj.ToString()))
+                    using (SqliteConnection cnn = new SqliteConnection(builder.ToString()))
                     {
                         cnn.Open();
                         using (SqliteTransaction transaction = cnn.BeginTransaction())
                         {
-                            for (int j = 0; j < num; j++)
+                            for (int j = 0; j < count; j++)
                             {
 
-                                cnn.Execute("DELETE FROM BPMList where bpm_id = @bpm_id and accountID = @accountID", bPM_tmps[j], transaction);
+                                cnn.Execute("DELETE FROM BPMList where bpm_id = @bpm_id and accountID = @accountID", selectedItems[j], transaction);
 
-                                BPMlist.Remove(bPM_tmps[j]);
+                                BPMlist.Remove(selectedItems[j]);
                             }
                             transaction.Commit();
                         }

@@ -125,7 +125,7 @@ namespace BPA.Tests
         {
             // On Linux the Windows path is a plain file name in the working directory; on
             // Windows it is the user's real settings file, which a test must not touch.
-            string settings = new Profile().StettingFilename;
+            string settings = new Profile().SettingFilename;
             if (Path.IsPathRooted(settings))
             {
                 return;
