@@ -319,13 +319,13 @@ namespace BPA
             {
                 // Year 1970 means no valid date and is shown as dashes. A DateFormat other than 0
                 // or 1 returns the stored _dateString, which must then be set by the caller.
-                if (Global.DateFormat == 0)
+                if (Global.DateFormat == SETTING_DATEFORMAT.YEAR_MONTH_DAY)
                 {
                     //yyyy/mm/dd
                     if (this._dateTime.Year == 1970) return "----/--/--";
                     return _dateTime.ToString("yyyy/MM/dd");
                 }
-                if (Global.DateFormat == 1)
+                if (Global.DateFormat == SETTING_DATEFORMAT.DAY_MONTH_YEAR)
                 {
                     //dd.mm.yyyy
                     if (this._dateTime.Year == 1970) return ("--.--.----");

@@ -412,11 +412,11 @@ namespace BPA
             get
             {
                 // unit_type 1 shows the stored centimetres as a whole number.
-                if(unit_type == 1)
+                if(unit_type == SETTING_UNIT.METRIC)
                 {
                     return height.ToString("f0");
                 }
-                if(unit_type == 0)
+                if(unit_type == SETTING_UNIT.IMPERICAIL)
                 {
                     // unit_type 0 converts centimetres to feet and inches, written as "ft/in". For
                     // example, 170 cm becomes 5.577 ft, shown as "5/6.9". A fraction of an inch
@@ -442,11 +442,11 @@ namespace BPA
         {
             get
             {
-                if(unit_type == 0)
+                if(unit_type == SETTING_UNIT.IMPERICAIL)
                 {
                     return LocalizeHelper.GetLocalizedString("Profile_Unit_ft_inch");
                 }
-                if(unit_type == 1)
+                if(unit_type == SETTING_UNIT.METRIC)
                 {
                     return LocalizeHelper.GetLocalizedString("Profile_Unit_cm");
                 }
@@ -461,11 +461,11 @@ namespace BPA
         {
 			get
 			{
-                if(unit_type == 1)
+                if(unit_type == SETTING_UNIT.METRIC)
                 {
                     return weight.ToString("f1");
                 }
-                if (unit_type == 0)
+                if (unit_type == SETTING_UNIT.IMPERICAIL)
                 {
                     // The stored weight is in kilograms, converted at 0.45359237 kg per pound. For
                     // example, 70 kg gives "154.32"; with unit_type 1 it gives "70.0".
@@ -485,11 +485,11 @@ namespace BPA
         {
             get 
             {
-                if(unit_type == 0)
+                if(unit_type == SETTING_UNIT.IMPERICAIL)
                 {
                     return LocalizeHelper.GetLocalizedString("Profile_lb");
                 }
-                if(unit_type == 1)
+                if(unit_type == SETTING_UNIT.METRIC)
                 {
                     return LocalizeHelper.GetLocalizedString("Profile_kg");
                 }
