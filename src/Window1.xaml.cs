@@ -1454,23 +1454,23 @@ namespace BPA
 
                         if (this.allData[i] is MicrolifeHid.Decode.BPData4g)
                         {
-                            var allData4G = this.allData[i] as MicrolifeHid.Decode.BPData4g;
+                            var data4G = this.allData[i] as MicrolifeHid.Decode.BPData4g;
 
                             {
                                 this.tb_rawData.Text +=
                                     (string.Format(
                                         string.Format("   Mode: {0}, Cuff OK= {1}, IHB= {2}, Afib= {3}, {4}{5}",
-                                        allData4G.MeasurementMode, allData4G.Cuffok, allData4G.IHB, allData4G.Afib, System.Environment.NewLine, System.Environment.NewLine)));
+                                        data4G.MeasurementMode, data4G.Cuffok, data4G.IHB, data4G.Afib, System.Environment.NewLine, System.Environment.NewLine)));
 
 
-                                int i_measurementMode = (int)allData4G.MeasurementMode;
+                                int i_measurementMode = (int)data4G.MeasurementMode;
 
                               
                                 // Flags are stored as 1 for no and 2 for yes. The IHB flag goes
                                 // into the pad column of BPMList (constructor order: pad, afib,
                                 // mode, cuff_ok).
                                 int b_cuff_ok = 0;
-                                if (allData4G.Cuffok)
+                                if (data4G.Cuffok)
                                 {
                                     b_cuff_ok = 2;
                                 }
@@ -1482,7 +1482,7 @@ namespace BPA
                                 string b_device_model = "4G";
 
                                 int b_IHB = 0;
-                                if (allData4G.IHB)
+                                if (data4G.IHB)
                                 {
                                     b_IHB = 2;
                                 }
@@ -1492,7 +1492,7 @@ namespace BPA
                                 }
 
                                 int b_Afib = 0;
-                                if (allData4G.Afib)
+                                if (data4G.Afib)
                                 {
                                     b_Afib = 2;
                                 }
@@ -1579,10 +1579,10 @@ namespace BPA
                         }
                         else if (this.allData[i] is MicrolifeHid.Decode.BPData3g)
                         {
-                            var allData3G = this.allData[i] as MicrolifeHid.Decode.BPData3g;
+                            var data3G = this.allData[i] as MicrolifeHid.Decode.BPData3g;
 
                             {
-                                int i_measurementMode = (int)allData3G.MeasurementMode;
+                                int i_measurementMode = (int)data3G.MeasurementMode;
                                 // 3G readings are stored with cuff_ok 0, unlike the 1/2 values
                                 // used for 4G.
                                 int i_cuff_ok = 0;
@@ -1594,11 +1594,11 @@ namespace BPA
                                 // 3G arrhythmia is a single value. AFIB sets the afib flag, PAD
                                 // sets the flag stored in the pad column, and any other value
                                 // leaves both at 1 (no).
-                                if (allData3G.Arr == ArrhythmiaEnum.AFIB)
+                                if (data3G.Arr == ArrhythmiaEnum.AFIB)
                                 {
                                     i_Afib = 2;
                                 }
-                                else if (allData3G.Arr == ArrhythmiaEnum.PAD)
+                                else if (data3G.Arr == ArrhythmiaEnum.PAD)
                                 {
                                     i_IHB = 2;
                                 }
@@ -4059,39 +4059,38 @@ namespace BPA
 
                         XmlNodeList MeasureNode_childs = MeasureNodeList.ChildNodes;
 
-                        int b_cuff_ok = 1;
-                        int b_measurementMode = 1;
+                        int b_pad = 1;
+                        int b_afib = 1;
 
                         foreach (XmlNode MeasureNode_child in MeasureNode_childs)
                         {
-                            // Arrhythmia codes: 0 sets both values to 0, 1 and 2 set b_cuff_ok, 4
-                            // and 5 set b_measurementMode to 1 and 2. int.Parse throws on text
-                            // that is not a number. b_cuff_ok goes into the pad position of BPM
-                            // and b_measurementMode into the afib position.
+                            // Arrhythmia codes: 0 sets both values to 0, 1 and 2 set b_pad, 4 and
+                            // 5 set b_afib to 1 and 2. int.Parse throws on text that is not a
+                            // number. b_pad is the reading's pad code and b_afib its afib code.
                             if (MeasureNode_child.Name.ToString() == ("Arrhythmia"))
                             {
                                 if (int.Parse(MeasureNode_child.InnerText) == 0)
                                 {
-                                    b_cuff_ok = 0;
-                                    b_measurementMode = 0;
+                                    b_pad = 0;
+                                    b_afib = 0;
                                 }
 
                                 if (int.Parse(MeasureNode_child.InnerText) == 1)
                                 {
-                                    b_cuff_ok = 1;
+                                    b_pad = 1;
                                 }
                                 if (int.Parse(MeasureNode_child.InnerText) == 4)
                                 {
-                                    b_measurementMode = 1;
+                                    b_afib = 1;
                                 }
 
                                 if (int.Parse(MeasureNode_child.InnerText) == 2)
                                 {
-                                    b_cuff_ok = 2;
+                                    b_pad = 2;
                                 }
                                 if (int.Parse(MeasureNode_child.InnerText) == 5)
                                 {
-                                    b_measurementMode = 2;
+                                    b_afib = 2;
                                 }
                             }
 
@@ -4133,7 +4132,7 @@ namespace BPA
                         }
 
                         int i_measurementMode = (int)bPMInfo_3g.MeasurementMode;
-                        int b_cuff_ok_2 = 0;
+                        int b_cuff_ok = 0;
                         String b_device_model = "3G";
 
                         // Records whose date contains "/00/00" are skipped entirely on XML import,
@@ -4151,7 +4150,7 @@ namespace BPA
 
                             var data = new BPM(SelectProfile.accountID, SelectProfile.accountID_cloud, combineDate.ToString("yyMMddHHmm", CultureInfo.InvariantCulture),
                                 "123456789ab", combineDate.ToString("yyyy.MM.dd HH:mm", CultureInfo.InvariantCulture), bPMInfo_3g.Systole, bPMInfo_3g.Diastole,
-                                bPMInfo_3g.Pulse, b_cuff_ok, b_measurementMode, i_measurementMode, b_cuff_ok_2, b_device_model, "", "", "", "", "", "", "");
+                                bPMInfo_3g.Pulse, b_pad, b_afib, i_measurementMode, b_cuff_ok, b_device_model, "", "", "", "", "", "", "");
 
                             // Readings already in BPMlist, by BPM equality, are skipped; only new
                             // ones reach the database insert.
